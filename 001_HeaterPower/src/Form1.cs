@@ -198,7 +198,7 @@ namespace HeaterPower
 		/// </summary>
 
 		private FileInfo lang_f = new FileInfo(
-			Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase)
+			Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)
 			+ @"\HeaterPower.xml");
 		#region "HeaterPower.exe"
 

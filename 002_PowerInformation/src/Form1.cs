@@ -59,7 +59,7 @@ namespace PowerInformation
         private Label on_external_pwer_lb;
         private Label battery_timeout_lb;
         System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-        System.IO.FileInfo lang_f = new System.IO.FileInfo(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\PowerInformation.xml");
+        System.IO.FileInfo lang_f = new System.IO.FileInfo(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\PowerInformation.xml");
         string unknown_str = "Unknown";
         string low_str = "Low";
         string critical_str = "Critical";
@@ -76,6 +76,7 @@ namespace PowerInformation
             msgPump.Text = "PowerInformation";
 		}
 
+        [StructLayout(LayoutKind.Sequential)]
         public class SYSTEM_POWER_STATUS_EX2
         {
             public byte ACLineStatus;
@@ -531,6 +532,7 @@ namespace PowerInformation
             Version version         = osInfo.Version;
             if (version.Major > 5)
             {
+                this.Menu = null;
                 this.mainMenu1.Dispose();
                 this.Size = Screen.PrimaryScreen.WorkingArea.Size;
             }

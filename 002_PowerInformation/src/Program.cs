@@ -30,7 +30,7 @@ namespace PowerInformation
         static void Main()
         {
             uint result = 0;
-            uint uiOutputBufferSize = 16;
+            uint uiOutputBufferSize = 24;
             byte[] strOutputBuffer = new byte[24];
             uint uiBytesReturned = 0;
             //  IOCTL to retrieve Device HW Signature

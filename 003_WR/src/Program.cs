@@ -68,8 +68,7 @@ namespace WR
         static void Main(string[] args)
         {
             UInt32 IoCtlCode = 0;
-            UInt32 OutBufSize = 16;
-            // The buffer is 24 bytes, but the kernel is told only 16 are available.
+            UInt32 OutBufSize = 24;
             byte[] OutBuf = new byte[24];
             UInt32 BytesReturned = 0;
             String ModelName = "";
