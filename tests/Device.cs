@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
@@ -94,6 +96,28 @@ namespace Tests
                 Application.Idle -= idle;
             }
             return messages;
+        }
+
+        /// <summary>
+        /// Runs with this language file beside the exes in place of the shipped one, under the
+        /// de-DE culture; the shipped file and the culture are put back afterwards.
+        /// </summary>
+        public static void Texts(string file, string xml, Action run)
+        {
+            string path = Path.Combine(Dir, file);
+            string shipped = File.ReadAllText(path);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                File.WriteAllText(path, xml);
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                run();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+                File.WriteAllText(path, shipped);
+            }
         }
 
         /// <summary>Lets the form's timer and events run for a while.</summary>

@@ -1,8 +1,5 @@
 using System;
 using System.Drawing;
-using System.Globalization;
-using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -124,30 +121,18 @@ namespace Tests
         [Fact]
         public void Texts_come_from_HeaterPower_xml_beside_the_exe()
         {
-            string xml = Path.Combine(Device.Dir, "HeaterPower.xml");
-            string shipped = File.ReadAllText(xml);
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             Device.Sku("6160STD000H00");
             Device.State();
-            try
-            {
-                File.WriteAllText(xml, "<Form><Lan_0407><Form1><Text>Heizung</Text><Label>"
-                    + "<label1>Heizung :</label1><Lab_OFF>AUS</Lab_OFF><Btn_On>EIN</Btn_On></Label></Form1></Lan_0407></Form>");
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-                Device.Run(Program, form =>
+            Device.Texts("HeaterPower.xml", "<Form><Lan_0407><Form1><Text>Heizung</Text><Label>"
+                + "<label1>Heizung :</label1><Lab_OFF>AUS</Lab_OFF><Btn_On>EIN</Btn_On></Label></Form1></Lan_0407></Form>",
+                () => Device.Run(Program, form =>
                 {
                     Assert.Equal("Heizung", form.Text);
                     Assert.Equal("Heizung :", Device.Find<Label>(form, "label1").Text);
                     Assert.Equal("AUS", Device.Find<Label>(form, "Lab_OFF").Text);
                     Assert.Equal("EIN", Device.Find<Button>(form, "Btn_On").Text);
                     Assert.Equal("OFF", Device.Find<Button>(form, "Btn_Off").Text);
-                });
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-                File.WriteAllText(xml, shipped);
-            }
+                }));
         }
 
         [Fact]

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -101,20 +98,14 @@ namespace Tests
         [Fact]
         public void Texts_come_from_PowerInformation_xml_with_english_as_fallback()
         {
-            string xml = Path.Combine(Device.Dir, "PowerInformation.xml");
-            string shipped = File.ReadAllText(xml);
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             Device.State("BackupBatteryFlag=2");
             Device.Registry(Timeouts, "BattSuspendTimeout", 0);
             Device.Registry(Timeouts, "ACSuspendTimeout", 0);
-            try
-            {
-                File.WriteAllText(xml, "<Form><Lan_0409><Form1><Text>Strom</Text><Label><main_battery_lb>Akku:</main_battery_lb>"
-                    + "<backup_battery_state_lb><low>Schwach</low></backup_battery_state_lb></Label><ComboBox>"
-                    + "<battery_timeout_cb><i>1</i><i>2</i></battery_timeout_cb><external_timeout_cb><i>7</i><i>8</i><i>9</i></external_timeout_cb>"
-                    + "</ComboBox><TabControl><tabControl1><p>Akku</p><p>Mehr</p></tabControl1></TabControl></Form1></Lan_0409></Form>");
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-                Run(form =>
+            Device.Texts("PowerInformation.xml", "<Form><Lan_0409><Form1><Text>Strom</Text><Label><main_battery_lb>Akku:</main_battery_lb>"
+                + "<backup_battery_state_lb><low>Schwach</low></backup_battery_state_lb></Label><ComboBox>"
+                + "<battery_timeout_cb><i>1</i><i>2</i></battery_timeout_cb><external_timeout_cb><i>7</i><i>8</i><i>9</i></external_timeout_cb>"
+                + "</ComboBox><TabControl><tabControl1><p>Akku</p><p>Mehr</p></tabControl1></TabControl></Form1></Lan_0409></Form>",
+                () => Run(form =>
                 {
                     Assert.Equal("Strom", form.Text);
                     Assert.Equal("Akku:", Device.Find<Label>(form, "main_battery_lb").Text);
@@ -124,13 +115,7 @@ namespace Tests
                     TabControl tabs = Device.Find<TabControl>(form, "tabControl1");
                     Assert.Equal("Akku", tabs.TabPages[0].Text);
                     Assert.Equal("Mehr", tabs.TabPages[1].Text);
-                });
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-                File.WriteAllText(xml, shipped);
-            }
+                }));
         }
 
         [Fact]

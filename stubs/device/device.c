@@ -250,38 +250,51 @@ uint32_t SetLocalTime(const struct SYSTEMTIME *t)
 
 /* ---- SystemCE / SystemMobile ---- */
 
+/* A power switch in the state: <name>Power is on/off, <name>Result the call's answer, ok the
+ * answer that means success (the heater's 1, the radio's 0). */
+static int get_power(const char *name, int ok, uint8_t *on)
+{
+	char power[32], result[32];
+	int r;
+	snprintf(power, sizeof power, "%sPower", name);
+	snprintf(result, sizeof result, "%sResult", name);
+	r = get_int(result, ok);
+	*on = (uint8_t)get_int(power, 0);
+	logf_("Get%s %d -> %d", power, *on, r);
+	return r;
+}
+
+static int set_power(const char *name, int ok, int on)
+{
+	char power[32], result[32];
+	int r;
+	snprintf(power, sizeof power, "%sPower", name);
+	snprintf(result, sizeof result, "%sResult", name);
+	r = get_int(result, ok);
+	if (r == ok)
+		set_int(power, on);
+	logf_("Set%s %d -> %d", power, on, r);
+	return r;
+}
+
 int GetHeaterPower(uint8_t *on)
 {
-	int r = get_int("HeaterResult", 1);
-	*on = (uint8_t)get_int("HeaterPower", 0);
-	logf_("GetHeaterPower %d -> %d", *on, r);
-	return r;
+	return get_power("Heater", 1, on);
 }
 
 int SetHeaterPower(uint8_t on)
 {
-	int r = get_int("HeaterResult", 1);
-	if (r == 1)
-		set_int("HeaterPower", on);
-	logf_("SetHeaterPower %d -> %d", on, r);
-	return r;
+	return set_power("Heater", 1, on);
 }
 
 int GetWWANPower(uint8_t *on)
 {
-	int r = get_int("WWANResult", 0);
-	*on = (uint8_t)get_int("WWANPower", 0);
-	logf_("GetWWANPower %d -> %d", *on, r);
-	return r;
+	return get_power("WWAN", 0, on);
 }
 
 int SetWWANPower(int on)
 {
-	int r = get_int("WWANResult", 0);
-	if (r == 0)
-		set_int("WWANPower", on);
-	logf_("SetWWANPower %d -> %d", on, r);
-	return r;
+	return set_power("WWAN", 0, on);
 }
 
 static const struct { const char *key, *def; int size; } sysinfo[] = {
