@@ -70,29 +70,56 @@ namespace Tests
             Assert.DoesNotContain("WWAN", Device.Log());
         }
 
-        [Fact]
-        public void Bluetooth_asks_for_BT_Connect_when_it_is_missing()
+        /// <summary>WR does not wait for the programs it starts: waits for this line in the device log.</summary>
+        static string WaitFor(string line)
         {
-            Device.Registry(@"Drivers\BuiltIn\BTHPwr", "PrevOn", 1);
-            Device.Registry(@"System\State\Hardware", "Bluetooth", 8);
-            List<string> boxes = Run("DevCFG=00100000");
-            Assert.Single(boxes);
-            Assert.EndsWith("GetSysInfo DevCFG=00100000\n", boxes[0]);
-            Assert.Contains("SetLocalTime", Device.Log());
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!Device.Log().Contains(line + "\n"))
+            {
+                Assert.True(watch.ElapsedMilliseconds < 10000, line + " is not in the device log");
+                System.Threading.Thread.Sleep(100);
+            }
+            return Device.Log();
         }
 
         [Fact]
-        public void GPRS_switches_the_radio_on_and_reports_a_refusal()
+        public void Bluetooth_starts_BT_Connect_and_asks_for_it_when_it_is_missing()
+        {
+            Device.Registry(@"Drivers\BuiltIn\BTHPwr", "PrevOn", 1);
+            Device.Registry(@"System\State\Hardware", "Bluetooth", 8);
+            Assert.Empty(Run("DevCFG=00100000"));
+            string log = WaitFor("BT_Connect.exe started");
+            Assert.InRange(log.IndexOf("Coredll FindWindow BT-Connect\n"), 0, log.IndexOf("BT_Connect.exe started"));
+
+            File.Move("/Windows/BT_Connect.exe", "/Windows/BT_Connect.exe.off");
+            try
+            {
+                List<string> boxes = Run("DevCFG=00100000");
+                Assert.Single(boxes);
+                Assert.EndsWith("GetSysInfo DevCFG=00100000\n", boxes[0]);
+                Assert.Contains("SetLocalTime", Device.Log());
+                Assert.DoesNotContain("started", Device.Log());
+            }
+            finally
+            {
+                File.Move("/Windows/BT_Connect.exe.off", "/Windows/BT_Connect.exe");
+            }
+        }
+
+        [Fact]
+        public void GPRS_switches_the_radio_on_starts_GPRSConnect_and_reports_a_refusal()
         {
             Device.Registry(RIL, "LastEquipmentState", 2);
             Assert.Empty(Run("DevCFG=00000001"));
-            Assert.Contains("SystemCE SetWWANPower 1 -> 0\n", Device.Log());
+            string log = WaitFor("GPRSConnect.exe started");
+            Assert.InRange(log.IndexOf("SystemCE SetWWANPower 1 -> 0\n"), 0, log.IndexOf("GPRSConnect.exe started"));
             Assert.Equal("1", Device.Get("WWANPower"));
 
             List<string> boxes = Run("DevCFG=00000001", "WWANResult=5");
             Assert.Single(boxes);
             Assert.EndsWith("SystemCE SetWWANPower 1 -> 5\n", boxes[0]);
             Assert.Null(Device.Get("WWANPower"));
+            Assert.DoesNotContain("started", Device.Log());
         }
 
         [Fact]

@@ -2,7 +2,9 @@
 # Stand-in for the handheld's files and registry: writes the SKU file \SYSTEM\SKUA (/SYSTEM/SKUA
 # under MONO_IOMAP=all) and the registry values the programs read into Mono's registry
 # (MONO_REGISTRY_PATH, else /etc/mono/registry). Each value can be changed by the variable named
-# beside it; SKU= (empty) removes the SKU file, as on a terminal without one.
+# beside it; SKU= (empty) removes the SKU file, as on a terminal without one. It also installs the
+# stand-in connection programs (connect.sh) as the \Windows programs WINDOWS_PROGRAMS names;
+# WINDOWS_PROGRAMS= installs neither. \Windows\Unlock.exe is never installed.
 set -eu
 MFR_ID=${MFR_ID-MFR01}
 SKU=${SKU-6160STD000H00}
@@ -14,6 +16,7 @@ AC_TIMEOUT=${AC_TIMEOUT-600}
 RIL_STATE=${RIL_STATE-2}
 BT_PREV_ON=${BT_PREV_ON-1}
 BT_STATE=${BT_STATE-8}
+WINDOWS_PROGRAMS=${WINDOWS_PROGRAMS-BT_Connect.exe GPRSConnect.exe}
 
 mkdir -p /SYSTEM
 if [ -n "$SKU" ]; then
@@ -24,6 +27,14 @@ if [ -n "$SKU" ]; then
 else
   rm -f /SYSTEM/SKUA
 fi
+
+mkdir -p /Windows
+for program in BT_Connect.exe GPRSConnect.exe; do
+  rm -f "/Windows/$program"
+  case " $WINDOWS_PROGRAMS " in
+    *" $program "*) install -m 755 "$(dirname "$0")/connect.sh" "/Windows/$program" ;;
+  esac
+done
 
 root=${MONO_REGISTRY_PATH:-/etc/mono/registry}/LocalMachine
 # key (lower case, as Mono keeps it), then name type value triples
