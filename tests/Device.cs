@@ -76,9 +76,12 @@ namespace Tests
                 if (Application.OpenForms.Count == 0)
                     return;
                 Form form = Application.OpenForms[Application.OpenForms.Count - 1];
-                if (!form.Visible || !seen.Add(form))
-                    return;
                 FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                // A message box shown by Load can raise Idle before it is among the open forms, so
+                // the program's form is handed on only once its Load has run (Mono's is_loaded).
+                bool loaded = text != null || (bool)typeof(Form).GetField("is_loaded", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                if (!form.Visible || !loaded || !seen.Add(form))
+                    return;
                 if (text != null)
                     messages.Add((string)text.GetValue(form));
                 else
