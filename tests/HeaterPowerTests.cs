@@ -30,8 +30,10 @@ namespace Tests
                 Assert.False(Enabled(form, "Btn_On"));
                 Assert.True(Enabled(form, "Btn_Off"));
             });
-            Assert.Equal(new[] { "coredll CreateProcess Unlock.exe MOUNT SYSTEM",
-                "coredll CreateProcess Unlock.exe UNMOUNT SYSTEM", "SystemMobile GetHeaterPower 1 -> 1", "" },
+            Assert.Equal(new[] { "coredll CreateProcess Unlock.exe MOUNT SYSTEM", "coredll WaitForSingleObject process",
+                "coredll CloseHandle process", "coredll CloseHandle thread", "coredll CreateProcess Unlock.exe UNMOUNT SYSTEM",
+                "coredll WaitForSingleObject process", "coredll CloseHandle process", "coredll CloseHandle thread",
+                "SystemMobile GetHeaterPower 1 -> 1", "" },
                 Device.Log().Split('\n'));
 
             Device.State("HeaterPower=0");
@@ -51,7 +53,7 @@ namespace Tests
             Device.State();
             Assert.Equal(new[] { "This machine don't has Sku number" }, Device.Run(Program, form =>
                 Assert.False(Enabled(form, "Btn_On") || Enabled(form, "Btn_Off") || Enabled(form, "Btn_GetStatus"))));
-            Assert.DoesNotContain("UNMOUNT", Device.Log());
+            Assert.Contains("UNMOUNT SYSTEM", Device.Log());
 
             Device.Sku("6160STD000X00");
             Device.State();

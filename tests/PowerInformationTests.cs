@@ -66,6 +66,10 @@ namespace Tests
                 Assert.Equal("90%", Device.Find<Label>(form, "battery_current_lb").Text);
                 Assert.Equal(5, Device.Find<ProgressBar>(form, "backup_battery_pb").Value);
                 Assert.Equal("Critical", Device.Find<Label>(form, "backup_battery_state_lb").Text);
+
+                Device.State("BatteryLifePercent=255");
+                Device.Wait(1500);
+                Assert.Equal(0, Device.Find<ProgressBar>(form, "main_battery_pb").Value);
             });
         }
 
@@ -92,7 +96,7 @@ namespace Tests
             });
             Assert.Equal(0, Device.Registry(Timeouts, "BattSuspendTimeout"));
             Assert.Equal(1800, Device.Registry(Timeouts, "ACSuspendTimeout"));
-            Assert.EndsWith("coredll EventModify PowerManager/ReloadActivityTimeouts 3\n", Device.Log());
+            Assert.EndsWith("coredll EventModify PowerManager/ReloadActivityTimeouts 3\ncoredll CloseHandle PowerManager/ReloadActivityTimeouts\n", Device.Log());
         }
 
         [Fact]

@@ -129,7 +129,7 @@ namespace Tests
             Device.Registry("Ident", "OrigName", "CP60");
             Run();
             Assert.Equal(new[] { "coredll CreateEvent 2DCamClose", "coredll EventModify 2DCamClose 1",
-                "coredll CreateEvent 2DCamOpen", "coredll EventModify 2DCamOpen 1" },
+                "coredll CreateEvent 2DCamOpen", "coredll EventModify 2DCamOpen 1", "coredll CloseHandle 2DCamClose", "coredll CloseHandle 2DCamOpen" },
                 Device.Log().Split('\n').Where(line => line.Contains("2DCam")));
 
             Device.Registry("Ident", "OrigName", "9700");

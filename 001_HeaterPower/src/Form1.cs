@@ -70,6 +70,11 @@ namespace HeaterPower
 		[DllImport("coredll.dll", EntryPoint = "CloseHandle", SetLastError = true)]
 		private static extern bool CloseHandle(IntPtr hObject);
 
+		[DllImport("coredll.dll", EntryPoint = "WaitForSingleObject", SetLastError = true)]
+		private static extern uint WaitForSingleObject(IntPtr hHandle, uint dwMilliseconds);
+
+		private const uint INFINITE = 0xFFFFFFFF;
+
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )
@@ -246,14 +251,11 @@ namespace HeaterPower
 				return;
 			}
 
-			// The mount command runs as a separate process and the code does not wait for it. This
-			// fixed pause gives it time to finish before the SKU file is read.
-			Thread.Sleep(500);
-
 			// The SKU file lives on the SYSTEM volume, so it is read between the mount and unmount
-			// calls. If the read fails, the method returns early and the unmount is never sent.
+			// calls. If the read fails, the volume is unmounted before the method returns.
 			if (!LoadSKU())
 			{
+				OpenSYSTEM(false);
 				MessageBox.Show("This machine don't has Sku number");
 				Btn_Off.Enabled = false;
 				Btn_On.Enabled = false;
@@ -569,15 +571,22 @@ namespace HeaterPower
 			{
 				if (Mount)
 				{
-					CheckAPI_CreateProcess("Unlock.exe", "MOUNT SYSTEM", ref pi);
+					result = CheckAPI_CreateProcess("Unlock.exe", "MOUNT SYSTEM", ref pi);
 				}
 				else
 				{
-					CheckAPI_CreateProcess("Unlock.exe", "UNMOUNT SYSTEM", ref pi);
+					result = CheckAPI_CreateProcess("Unlock.exe", "UNMOUNT SYSTEM", ref pi);
 				}
 
+				// A launch that fails is reported as one that throws.
+				if (!result)
+				{
+					throw new System.ComponentModel.Win32Exception();
+				}
 
-				result = true;
+				// The helper runs as a process of its own and is waited for, so the volume is
+				// mounted, or unmounted, when this returns.
+				WaitForSingleObject(pi.hProcess, INFINITE);
 			}
 			catch (Exception)
 			{
@@ -591,10 +600,12 @@ namespace HeaterPower
 				}
 			}
 
-			// The handles are closed on every path, including failure. If no process was created,
-			// they are still zero.
-			Dll_CloseHandle(pi.hProcess);
-			Dll_CloseHandle(pi.hThread);
+			// The handles are closed only when a process was created; otherwise they are zero.
+			if (pi.hProcess != IntPtr.Zero)
+			{
+				Dll_CloseHandle(pi.hProcess);
+				Dll_CloseHandle(pi.hThread);
+			}
 
 			return result;
 		}
@@ -631,12 +642,13 @@ namespace HeaterPower
 		{
 			try
 			{
-				// The return value of CreateProcess is ignored, so a launch that fails without
-				// throwing is still reported as success. The caller's OpenSYSTEM result only
-				// reflects exceptions.
-				CreateProcess(pszImageName, pszCmdLine, IntPtr.Zero,
+				// CreateProcess returns zero when the launch fails.
+				if (CreateProcess(pszImageName, pszCmdLine, IntPtr.Zero,
 					IntPtr.Zero, 0, 0, IntPtr.Zero,
-					IntPtr.Zero, IntPtr.Zero, ref pi);
+					IntPtr.Zero, IntPtr.Zero, ref pi) == 0)
+				{
+					return false;
+				}
 			}
 			catch (Exception)
 			{

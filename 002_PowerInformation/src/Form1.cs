@@ -26,6 +26,9 @@ namespace PowerInformation
         internal static extern
         bool EventModify(IntPtr hEvent, uint flag);
 
+        [DllImport("coredll.dll")]
+        internal static extern bool CloseHandle(IntPtr hObject);
+
         private const int event_pause = 1;
         private const int event_reset = 2;
         private const int event_set = 3;
@@ -485,28 +488,22 @@ namespace PowerInformation
                 }
 
                 node = doc.SelectSingleNode("//Form//Lan_" + lang + "//Form1//ComboBox//battery_timeout_cb");
-                for (int i = 0; i < node.ChildNodes.Count; i++)
+                for (int i = 0; node != null && i < node.ChildNodes.Count; i++)
                 {
                     if (node != null)
                     {
                         battery_timeout_cb.Items.Add(node.ChildNodes[i].InnerText);
                     }
                 }
-                if (node != null)
-                {
-                    node = doc.SelectSingleNode("//Form//Lan_" + lang + "//Form1//ComboBox//external_timeout_cb");
-                }
-                for (int i = 0; i < node.ChildNodes.Count; i++)
+                node = doc.SelectSingleNode("//Form//Lan_" + lang + "//Form1//ComboBox//external_timeout_cb");
+                for (int i = 0; node != null && i < node.ChildNodes.Count; i++)
                 {
                     if (node != null)
                     {
                         external_timeout_cb.Items.Add(node.ChildNodes[i].InnerText);
                     }
                 }
-                if (node != null)
-                {
-                    node = doc.SelectSingleNode("//Form//Lan_" + lang + "//Form1//TabControl//tabControl1");
-                }
+                node = doc.SelectSingleNode("//Form//Lan_" + lang + "//Form1//TabControl//tabControl1");
                 if (node != null)
                 {
                     tabControl1.TabPages[0].Text = node.ChildNodes[0].InnerText;
@@ -549,7 +546,7 @@ namespace PowerInformation
             {
                 XmlLang();
             }
-            else
+            if (battery_timeout_cb.Items.Count == 0)
             {
                 //language
                 battery_timeout_cb.Items.Add("1 min");
@@ -557,7 +554,9 @@ namespace PowerInformation
                 battery_timeout_cb.Items.Add("3 min");
                 battery_timeout_cb.Items.Add("4 min");
                 battery_timeout_cb.Items.Add("5 min");
-
+            }
+            if (external_timeout_cb.Items.Count == 0)
+            {
                 external_timeout_cb.Items.Add("1 min");
                 external_timeout_cb.Items.Add("2 min");
                 external_timeout_cb.Items.Add("5 min");
@@ -619,7 +618,7 @@ namespace PowerInformation
                 battery_power_remaining_lb.Visible = true;
             }
             
-            main_battery_pb.Value = systemPower.BatteryLifePercent;
+            main_battery_pb.Value = systemPower.BatteryLifePercent <= 100 ? systemPower.BatteryLifePercent : 0;
             backup_battery_pb.Value = (int)TransBackupBatteryLevel(systemPower.BackupBatteryFlag);
             battery_current_lb.Text = systemPower.BatteryLifePercent.ToString() + "%";
 
@@ -700,7 +699,7 @@ namespace PowerInformation
                 recharging_state_lb.Visible = false;
                 battery_power_remaining_lb.Visible = true;
             }
-            main_battery_pb.Value = systemPower.BatteryLifePercent;
+            main_battery_pb.Value = systemPower.BatteryLifePercent <= 100 ? systemPower.BatteryLifePercent : 0;
             backup_battery_pb.Value = (int)TransBackupBatteryLevel(systemPower.BackupBatteryFlag);
             battery_current_lb.Text = systemPower.BatteryLifePercent.ToString() + "%";
         }
@@ -742,19 +741,19 @@ namespace PowerInformation
 
             hklmRegistryKey = Registry.LocalMachine;
             ctrlpanelRegistryKey = hklmRegistryKey.OpenSubKey(@"System\CurrentControlSet\Control\Power\Timeouts", true);
-            if (battery_cb.Checked)
+            if (battery_cb.Checked && battery_timeout_cb.SelectedIndex >= 0)
             {
                 ctrlpanelRegistryKey.SetValue("BattSuspendTimeout", BatteryTimeoutToRegistry(battery_timeout_cb.SelectedIndex), Microsoft.Win32.RegistryValueKind.DWord);
             }
-            else
+            else if (!battery_cb.Checked)
             {
                 ctrlpanelRegistryKey.SetValue("BattSuspendTimeout", 0, Microsoft.Win32.RegistryValueKind.DWord);
             }
-            if (external_cb.Checked)
+            if (external_cb.Checked && external_timeout_cb.SelectedIndex >= 0)
             {
                 ctrlpanelRegistryKey.SetValue("ACSuspendTimeout", ExternalTimeoutToRegistry(external_timeout_cb.SelectedIndex), Microsoft.Win32.RegistryValueKind.DWord);
             }
-            else
+            else if (!external_cb.Checked)
             {
                 ctrlpanelRegistryKey.SetValue("ACSuspendTimeout", 0, Microsoft.Win32.RegistryValueKind.DWord);
             }
@@ -763,6 +762,7 @@ namespace PowerInformation
             ctrlpanelRegistryKey.Close();
             hklmRegistryKey.Close();
             EventModify(hEvent, event_set);
+            CloseHandle(hEvent);
         }
         public void RotateForm()
         {

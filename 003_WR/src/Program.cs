@@ -148,6 +148,7 @@ namespace WR
             string Device = "Unknow";
             if (os == "{8786CEC0-7256-413A-BAA3-39B5F435A826}")
             {
+                subkey.Close();
                 subkey = hklm.OpenSubKey("Ident");
                 if (subkey.GetValue("OrigName").ToString() == "CP60") Device = "CP60";
                 else Device = "9700";
@@ -166,7 +167,12 @@ namespace WR
                 subkey.Close();
                 hklm.Close();
             }
-            else Device = "Unknow";
+            else
+            {
+                Device = "Unknow";
+                subkey.Close();
+                hklm.Close();
+            }
             return Device;
         }
         public static void HidePartition()
@@ -199,8 +205,8 @@ namespace WR
                     if (Convert.ToInt32(sub.GetValue("PrevOn")) == 1)
                     {
                         hklm = Registry.LocalMachine;
-                        // sub is reassigned here, so the BTHPwr key is no longer the one closed at
-                        // the end.
+                        // The BTHPwr key is closed here; the key closed at the end is Hardware.
+                        sub.Close();
                         sub = hklm.OpenSubKey("System\\State\\Hardware", true);
                         if (sub.GetValue("Bluetooth") != null)
                         {
@@ -288,6 +294,7 @@ namespace WR
                 pExecuteFile.StartInfo.Arguments = arg;
 
                 pExecuteFile.Start();                       // Function call Execute File
+                pExecuteFile.Dispose();
             }
         }
 
@@ -394,6 +401,9 @@ namespace WR
             eventOpen = Win32.CreateEvent(IntPtr.Zero, false, false, "2DCamOpen");
             /*power on camera : set 2DCamOpen Event*/
             Win32.EventModify(eventOpen, 1);
+
+            Win32.CloseHandle(eventClose);
+            Win32.CloseHandle(eventOpen);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace WR
         public extern static int DeviceIoControl(IntPtr hDevice, UInt32 dwIoControlCode, byte[] lpInBuffer, UInt32 nInBufferSize, byte[] lpOutBuffer, UInt32 nOutBufferSize, ref UInt32 lpBytesReturned, IntPtr lpOverlapped);
 
         [DllImport("coredll.dll", CharSet = CharSet.Unicode)]
-        static extern int CloseHandle(IntPtr hObject);
+        public static extern int CloseHandle(IntPtr hObject);
 
         [DllImport("coredll.dll")]
         public extern static UInt32 SetLocalTime(ref SYSTEMTIME lpSystemTime);

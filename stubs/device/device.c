@@ -212,7 +212,16 @@ int CloseHandle(void *h)
 		return 0;
 	}
 	used[i] = 0;
+	logf_("CloseHandle %s", handles[i]);
 	return 1;
+}
+
+/* No process runs on the stand-in, so a process handle is signalled at once. */
+uint32_t WaitForSingleObject(void *h, uint32_t ms)
+{
+	int i = handle_index(h);
+	logf_("WaitForSingleObject %s", i ? handles[i] : "?");
+	return i ? 0 : 0xFFFFFFFF;
 }
 
 void *CreateEvent(void *attributes, int manual, int initial, const char *name)
