@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using System.Drawing;
-using System.Threading;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Xml;
