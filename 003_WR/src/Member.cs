@@ -49,7 +49,6 @@ namespace WR
         public static int GetSysInfo(ref SysInfo sysInfo)
         {
             OperatingSystem os = new OperatingSystem(Environment.OSVersion.Platform, Environment.OSVersion.Version);
-            PlatformID platformID = os.Platform;
             int ret = 0;
             errCode = 0;
 
@@ -126,7 +125,6 @@ namespace WR
         public static int GetWWANPower(ref byte onOff)
         {
             OperatingSystem os = new OperatingSystem(Environment.OSVersion.Platform, Environment.OSVersion.Version);
-            PlatformID platformID = os.Platform;
             int ret = 0;
             errCode = 0;
 
@@ -151,7 +149,6 @@ namespace WR
         public static int SetWWANPower(int onOff)
         {
             OperatingSystem os = new OperatingSystem(Environment.OSVersion.Platform, Environment.OSVersion.Version);
-            PlatformID platformID = os.Platform;
             int ret = 0;
             errCode = 0;
 
@@ -177,7 +174,6 @@ namespace WR
         public static int GetRtcDate(byte[] buffPoint)
         {
             OperatingSystem os = new OperatingSystem(Environment.OSVersion.Platform, Environment.OSVersion.Version);
-            PlatformID platformID = os.Platform;
             int ret = 0;
             errCode = 0;
             if (os.Version.Major > 5)

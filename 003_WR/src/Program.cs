@@ -2,7 +2,6 @@ using System;
 using Microsoft.Win32;
 using System.Diagnostics;
 using System.IO;//FileInfo
-using WR;
 using System.Windows.Forms;//Cursors
 using System.Text;//System.Text.Encoding    ++
 using System.Threading;//Thread.Sleep(..)   ++
@@ -67,17 +66,17 @@ namespace WR
 
         static void Main(string[] args)
         {
-            UInt32 IoCtlCode = 0;
+            UInt32 IoCtlResult = 0;
             UInt32 OutBufSize = 24;
             byte[] OutBuf = new byte[24];
             UInt32 BytesReturned = 0;
             String ModelName = "";
 
             /**CIPHER Model Name**/
-            IoCtlCode = Win32.KernelIoControl(Win32.IOCTL_CIPHER_GET_DEVICE_CODE, IntPtr.Zero, 0, (byte[])OutBuf, OutBufSize, ref BytesReturned);
+            IoCtlResult = Win32.KernelIoControl(Win32.IOCTL_CIPHER_GET_DEVICE_CODE, IntPtr.Zero, 0, OutBuf, OutBufSize, ref BytesReturned);
 
             // KernelIoControl returns zero on failure, so the device code could not be read.
-            if (IoCtlCode == 0)
+            if (IoCtlResult == 0)
             {
                 MessageBox.Show("Unsupported device", "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
                 return;
@@ -93,7 +92,6 @@ namespace WR
             if (ModelName == "CIPHER6160")
             {
                 OperatingSystem os = new OperatingSystem(Environment.OSVersion.Platform, Environment.OSVersion.Version);
-                PlatformID platformID = os.Platform;
                 Version version = os.Version;
                 // Read before the version branch, but its digits are used only on the newer OS
                 // path.
