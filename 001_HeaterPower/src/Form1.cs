@@ -659,15 +659,6 @@ namespace HeaterPower
 
 		private void CheckOS()
 		{
-			OperatingSystem os = new OperatingSystem(System.Environment.OSVersion.Platform,
-			System.Environment.OSVersion.Version);
-
-
-			PlatformID id = os.Platform;
-			Version version = os.Version;
-
-			int ScreenWidth = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
-
 			string DeviceName = Microsoft.WindowsCE.Forms.SystemSettings.Platform.ToString();
 
 			RegistryKey HKLM = null;
@@ -735,9 +726,9 @@ namespace HeaterPower
 			}
 		}
 
-		private void resize(Control temp)
+		private void resize(Control parent)
 		{
-			foreach (Control item in temp.Controls)
+			foreach (Control item in parent.Controls)
 			{
 				// Size and position are doubled for each control and then for its children in
 				// turn. For example, Btn_On at (12,170), 96x39 becomes (24,340), 192x78.
@@ -748,7 +739,7 @@ namespace HeaterPower
 				{
 					item.Font = new Font("Tahoma", 12 + 6, FontStyle.Regular);
 				}
-				if (temp.Controls != null)
+				if (parent.Controls != null)
 					resize(item);
 			}
 		}
