@@ -29,7 +29,7 @@ namespace PowerInformation
         [DllImport("coredll.dll")]
         internal static extern bool CloseHandle(IntPtr hObject);
 
-        private const int event_pause = 1;
+        private const int event_pulse = 1;
         private const int event_reset = 2;
         private const int event_set = 3;
 
@@ -296,7 +296,7 @@ namespace PowerInformation
             this.external_timeout_lb.Name = "external_timeout_lb";
             this.external_timeout_lb.Size = new System.Drawing.Size(126, 40);
             this.external_timeout_lb.Text = "Turn off screen if device not used for";
-            this.external_timeout_lb.ParentChanged += new System.EventHandler(this.label2_ParentChanged);
+            this.external_timeout_lb.ParentChanged += new System.EventHandler(this.external_timeout_lb_ParentChanged);
             // 
             // battery_timeout_cb
             // 
@@ -525,7 +525,6 @@ namespace PowerInformation
         {
             OperatingSystem osInfo = new OperatingSystem(Environment.OSVersion.Platform,
                                                          Environment.OSVersion.Version);
-            PlatformID platform     = osInfo.Platform;
             Version version         = osInfo.Version;
             if (version.Major > 5)
             {
@@ -658,9 +657,9 @@ namespace PowerInformation
 
         }
 
-        private void RegistryToBatteryTimeout(int temp)
+        private void RegistryToBatteryTimeout(int seconds)
         {
-            switch (temp)
+            switch (seconds)
             {
                 case 60: battery_timeout_cb.SelectedIndex = 0;break;
                 case 120: battery_timeout_cb.SelectedIndex = 1; break;
@@ -669,9 +668,9 @@ namespace PowerInformation
                 case 300: battery_timeout_cb.SelectedIndex = 4; break;
             }
         }
-        private void RegistryToExternalTimeout(int temp)
+        private void RegistryToExternalTimeout(int seconds)
         {
-            switch (temp)
+            switch (seconds)
             {
                 case 60: external_timeout_cb.SelectedIndex = 0;break;
                 case 120: external_timeout_cb.SelectedIndex = 1; break;
@@ -704,10 +703,10 @@ namespace PowerInformation
             battery_current_lb.Text = systemPower.BatteryLifePercent.ToString() + "%";
         }
 
-        private int BatteryTimeoutToRegistry(int temp)
+        private int BatteryTimeoutToRegistry(int index)
         {
             int data = 0;
-            switch (temp)
+            switch (index)
             {
                 case 0: data = 60; break;
                 case 1: data = 120; break;
@@ -717,11 +716,11 @@ namespace PowerInformation
             }
             return data;
         }
-        private int ExternalTimeoutToRegistry(int temp)
+        private int ExternalTimeoutToRegistry(int index)
         {
             int data = 0;
 
-            switch (temp)
+            switch (index)
             {
                 case 0: data = 60; break;
                 case 1: data = 120; break;
@@ -800,7 +799,7 @@ namespace PowerInformation
                 return;
             }
         }
-        private void label2_ParentChanged(object sender, EventArgs e)
+        private void external_timeout_lb_ParentChanged(object sender, EventArgs e)
         {
 
         }
