@@ -150,27 +150,19 @@ namespace WR
                 subkey = hklm.OpenSubKey("Ident");
                 if (subkey.GetValue("OrigName").ToString() == "CP60") Device = "CP60";
                 else Device = "9700";
-                subkey.Close();
-                hklm.Close();
             }
             else if (os == "{733fbced-d7f5-46db-99d5-b96a8a7efdb8}")
             {
                 Device = "CP60";
-                subkey.Close();
-                hklm.Close();
             }
             else if (os == "{8007c3cf-78a8-44bf-99d0-d26980477a1a}")
             {
                 Device = "9700";
-                subkey.Close();
-                hklm.Close();
             }
-            else
-            {
-                Device = "Unknow";
-                subkey.Close();
-                hklm.Close();
-            }
+            else Device = "Unknow";
+            // Every branch ends here, so the key left open, Ident or Windows CE Tools, is closed once.
+            subkey.Close();
+            hklm.Close();
             return Device;
         }
         public static void HidePartition()
