@@ -490,18 +490,12 @@ namespace PowerInformation
                 node = doc.SelectSingleNode("//Form//Lan_" + lang + "//Form1//ComboBox//battery_timeout_cb");
                 for (int i = 0; node != null && i < node.ChildNodes.Count; i++)
                 {
-                    if (node != null)
-                    {
-                        battery_timeout_cb.Items.Add(node.ChildNodes[i].InnerText);
-                    }
+                    battery_timeout_cb.Items.Add(node.ChildNodes[i].InnerText);
                 }
                 node = doc.SelectSingleNode("//Form//Lan_" + lang + "//Form1//ComboBox//external_timeout_cb");
                 for (int i = 0; node != null && i < node.ChildNodes.Count; i++)
                 {
-                    if (node != null)
-                    {
-                        external_timeout_cb.Items.Add(node.ChildNodes[i].InnerText);
-                    }
+                    external_timeout_cb.Items.Add(node.ChildNodes[i].InnerText);
                 }
                 node = doc.SelectSingleNode("//Form//Lan_" + lang + "//Form1//TabControl//tabControl1");
                 if (node != null)
